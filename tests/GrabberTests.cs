@@ -7,12 +7,12 @@ namespace Solrevia.ApplicationBlocks.Tests
 {
     public class GrabberTests
     {
-        private static Grabber<AdInfoProcessor<AdInfo>, AdInfo> NewGrabber(PageServer server)
+        internal static Grabber<T, K> NewGrabber<T, K>(PageServer server) where T : AdInfoProcessor<K>, new() where K : AdInfo, new()
         {
-            Grabber<AdInfoProcessor<AdInfo>, AdInfo> grabber = new Grabber<AdInfoProcessor<AdInfo>, AdInfo>();
+            Grabber<T, K> grabber = new Grabber<T, K>();
             grabber.BaseURL = server.BaseUrl + "list?start={0}";
             grabber.PagesToGrab = 2;
-            grabber.PageStepType = Grabber<AdInfoProcessor<AdInfo>, AdInfo>.PageStepTypes.NumberOfPages;
+            grabber.PageStepType = Grabber<T, K>.PageStepTypes.NumberOfPages;
             grabber.PageStepNumberOfPages = 20;
             grabber.StripTagStart = "<ul>";
             grabber.StripTagEnd = "</ul>";
@@ -22,7 +22,7 @@ namespace Solrevia.ApplicationBlocks.Tests
             return grabber;
         }
 
-        private static Dictionary<string, string> Listing()
+        internal static Dictionary<string, string> Listing()
         {
             return new Dictionary<string, string>
             {
@@ -36,7 +36,7 @@ namespace Solrevia.ApplicationBlocks.Tests
         {
             using (PageServer server = new PageServer(Listing()))
             {
-                Grabber<AdInfoProcessor<AdInfo>, AdInfo> grabber = NewGrabber(server);
+                Grabber<AdInfoProcessor<AdInfo>, AdInfo> grabber = NewGrabber<AdInfoProcessor<AdInfo>, AdInfo>(server);
                 List<string> pages = new List<string>();
                 int matches = 0;
                 OnGrabberProgressEventArgs done = null;
@@ -59,14 +59,14 @@ namespace Solrevia.ApplicationBlocks.Tests
         {
             using (PageServer server = new PageServer(Listing()))
             {
-                Grabber<AdInfoProcessor<AdInfo>, AdInfo> grabber = NewGrabber(server);
+                Grabber<AdInfoProcessor<AdInfo>, AdInfo> grabber = NewGrabber<AdInfoProcessor<AdInfo>, AdInfo>(server);
                 bool done = false;
                 grabber.OnMatchUrl += e => e.Cancel = true;
                 grabber.OnDone += e => done = true;
                 Assert.Equal(new[] { server.BaseUrl + "ad/1" }, grabber.GetDetailsUrls());
                 Assert.True(done);
 
-                grabber = NewGrabber(server);
+                grabber = NewGrabber<AdInfoProcessor<AdInfo>, AdInfo>(server);
                 grabber.StripTagStart = "<ol>";
                 Exception ex = Assert.Throws<Exception>(() => grabber.GetDetailsUrls());
                 Assert.Equal("Listing: Start index error", ex.Message);

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Solrevia.ApplicationBlocks.HttpUtils;
 
 namespace Solrevia.ApplicationBlocks.ArseneLupin
@@ -33,7 +34,7 @@ namespace Solrevia.ApplicationBlocks.ArseneLupin
         public string PageEncoding { get; set; }
 
         /// <summary>
-        /// With no urls, the ad list is empty, and Process then only raises the events.
+        /// With no urls, the ad list is empty until SetUrls is called.
         /// </summary>
         public AdInfoProcessor() : this( new string[]{}) { }
 
@@ -90,26 +91,54 @@ namespace Solrevia.ApplicationBlocks.ArseneLupin
         #endregion
 
         /// <summary>
-        /// Only raises the events; the ads come back as SetUrls built them, one per url with only
-        /// Url set.
+        /// Processes every url: downloads its page and stores in the ad's Values what each pattern
+        /// matches, after the pattern's transformations. An error is stored in the ad's Error, and
+        /// the next url is processed.
         /// </summary>
         public virtual List<T> Process()
         {
-            OnProcessingUrlDetailsEventArgs e = new OnProcessingUrlDetailsEventArgs();
-                            
-            if (this.OnBeforeProcessingUrlDetails != null)
+            for (int i = 0; i < this._Ads.Count; i++)
             {
-                this.OnBeforeProcessingUrlDetails(e);
-                // DontProcess is read only when a before-handler is attached; when it is set, the
-                // processing event is never raised.
-                if(e.DontProcess)
+                T ad = this._Ads[i];
+                OnProcessingUrlDetailsEventArgs e = new OnProcessingUrlDetailsEventArgs();
+                e.Url = ad.Url;
+                e.AdInfo = ad;
+                e.TotalAds = this._Ads.Count;
+                e.CurrentAd = i + 1;
+
+                if (this.OnBeforeProcessingUrlDetails != null)
                 {
-                    return _Ads;
+                    this.OnBeforeProcessingUrlDetails(e);
+                    // DontProcess is read only when a before-handler is attached; when it is set, the
+                    // url is skipped and the processing event is not raised for it.
+                    if(e.DontProcess)
+                    {
+                        continue;
+                    }
                 }
-            }
-            if (this.OnProcessingUrlDetails != null)
-            {
-                this.OnProcessingUrlDetails(e);
+                try
+                {
+                    string html = HttpHelper.Get(ad.Url, 100000);
+                    foreach (string key in this._RegexPatterns.Keys)
+                    {
+                        this._Transformations[key].StringToTransform = Regex.Match(html, this._RegexPatterns[key]).Value;
+                        ad.Values[key] = this._Transformations[key].TransformString();
+                    }
+                }
+                catch (Exception ex)
+                {
+                    ad.Error = ex;
+                    e.Error = ex;
+                }
+                if (this.OnProcessingUrlDetails != null)
+                {
+                    this.OnProcessingUrlDetails(e);
+                }
+                // The ads not reached stay as SetUrls built them.
+                if (e.Cancel)
+                {
+                    break;
+                }
             }
             return _Ads;
         }
