@@ -20,7 +20,7 @@ namespace Solrevia.ApplicationBlocks.Utils {
                         if(_instance == null) {
                             ConstructorInfo constructorInfo = null;
                             try{
-                                constructorInfo = typeof (T).GetConstructor(Type.EmptyTypes);
+                                constructorInfo = typeof (T).GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
                             } catch(Exception ex){
                                 throw new SingletonException(ex);
                             }
