@@ -26,7 +26,7 @@ namespace Solrevia.ApplicationBlocks.Tests
         {
             return new Dictionary<string, string>
             {
-                { "list?start=1", "<a href=\"/menu\">menu</a><ul><li><a href=\"/ad/1\">1</a><li><a href=\"/ad/2\">2</a></ul><a href=\"/next\">" },
+                { "list?start=1", "<ul class=\"menu\"><li><a href=\"/menu\">menu</a></ul><ul><li><a href=\"/ad/1\">1</a><li><a href=\"/ad/2\">2</a></ul><a href=\"/next\">" },
                 { "list?start=21", "<ul><li><a href=\"/ad/3\">3</a></ul>" },
             };
         }

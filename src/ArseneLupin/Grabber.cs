@@ -170,11 +170,10 @@ namespace Solrevia.ApplicationBlocks.ArseneLupin {
 				{
 					//strip content
 					int pStart = html.IndexOf(this.StripTagStart);
-					// Each marker is searched from the start of the page, so a StripTagEnd that
-					// appears before StripTagStart gives length zero or less, and the whole page
-					// is then kept.
+					// StripTagEnd is searched after StripTagStart, so an end marker that also
+					// appears before the start marker is passed over.
 					if (pStart < 0) { throw new Exception("Listing: Start index error"); }
-					int pEnd = html.IndexOf(this.StripTagEnd);
+					int pEnd = html.IndexOf(this.StripTagEnd, pStart + this.StripTagStart.Length);
 					if (pEnd < 0) { throw new Exception("Listing: End index error"); }
 					int length = pEnd - pStart;
 					if (length > 0)
